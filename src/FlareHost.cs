@@ -1,0 +1,64 @@
+using TELTATRO.AppKit;
+using TELTATRO.PluginAPIKit;
+
+namespace TELTATRO.PluginEngineKit
+{
+    /// <summary>
+    /// Host for the Flare edition. It is built the same way as ContributorHost, with contexts
+    /// created once and cached.
+    /// </summary>
+    public class FlareHost:LicensedHost, IHost
+    {
+        private EditorContext mEditorContext;
+        private NavigationContext mNavContext;
+        private CompilerContext mCompilerContext;
+
+        public FlareHost()
+        {
+        }
+
+        public INavContext GetNavContext()
+        {
+            return mNavContext ?? (mNavContext = new NavigationContext());
+        }
+
+        public IEditorContext GetEditorContext()
+        {
+            return mEditorContext ?? (mEditorContext = new EditorContext());
+        }
+
+        public ICompilerContext GetCompilerContext()
+        {
+            return mCompilerContext ?? (mCompilerContext = new CompilerContext());
+        }
+
+        public string GetName()
+        {
+            return Application.Shared.Title;
+        }
+
+        public string GetCompany()
+        {
+            return Application.Shared.Company;
+        }
+
+        /// <summary>
+        /// The compiler context is not disposed. After this, the next request for a context creates
+        /// a new one.
+        /// </summary>
+        public void Dispose()
+        {
+            if (mEditorContext != null)
+            {
+                mEditorContext.Dispose();
+                mEditorContext = null;
+            }
+
+            if (mNavContext != null)
+            {
+                mNavContext.Dispose();
+                mNavContext = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Windows.Controls.Ribbon;
+
+namespace TELTATRO.PluginEngineKit
+{
+    public partial class PluginRibbonResourceDictionary: ResourceDictionary
+    {
+
+    }
+}
