@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using TELTATRO.AppKit;
 using TELTATRO.PluginAPIKit;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using TELTATRO.XmlTextWpfKit;
 using TELTATRO.WpfKit.Extensions;
 

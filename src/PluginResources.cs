@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace TELTATRO.PluginEngineKit
 {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
 using TELTATRO.PluginAPIKit;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Url = TELTATRO.CoreKit.Url;
 
 namespace TELTATRO.PluginEngineKit
@@ -15,7 +15,7 @@ namespace TELTATRO.PluginEngineKit
 	/// </summary>
 	public class PluginRibbon : IRibbon, IDisposable
 	{
-		private Microsoft.Windows.Controls.Ribbon.Ribbon mRibbon;
+		private System.Windows.Controls.Ribbon.Ribbon mRibbon;
 		public bool IsCollapsed 
 		{
 			get
@@ -34,7 +34,7 @@ namespace TELTATRO.PluginEngineKit
 		{
 			// Becomes null if the editor's ribbon is not this Ribbon type; IsCollapsed and new
 			// tabs then fail on use.
-			mRibbon = mRootEditor.Ribbon as Microsoft.Windows.Controls.Ribbon.Ribbon;
+			mRibbon = mRootEditor.Ribbon as System.Windows.Controls.Ribbon.Ribbon;
 		}
 
 		/// <summary>

@@ -1,6 +1,6 @@
 using System.Windows.Input;
 
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 using TELTATRO.PluginAPIKit;
 

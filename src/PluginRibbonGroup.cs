@@ -12,17 +12,17 @@ namespace TELTATRO.PluginEngineKit
     /// </summary>
     public class PluginRibbonGroup : TELTATRO.PluginAPIKit.IRibbonGroup
     {
-        private Microsoft.Windows.Controls.Ribbon.RibbonTab mParentTab;
-        private Microsoft.Windows.Controls.Ribbon.RibbonGroup mGroup;
+        private System.Windows.Controls.Ribbon.RibbonTab mParentTab;
+        private System.Windows.Controls.Ribbon.RibbonGroup mGroup;
 
-        public PluginRibbonGroup(string header, Microsoft.Windows.Controls.Ribbon.RibbonTab ribbonTab)
+        public PluginRibbonGroup(string header, System.Windows.Controls.Ribbon.RibbonTab ribbonTab)
         {
             // The tab is kept so the group belongs to the tab it was created on.
             mParentTab = ribbonTab;
 
             // The plugin resource dictionary is set on the group, so styles in it reach every
             // control added below.
-            mGroup = new Microsoft.Windows.Controls.Ribbon.RibbonGroup
+            mGroup = new System.Windows.Controls.Ribbon.RibbonGroup
             {
                 Header = header,
                 Resources = PluginResources.PluginRibbonResourceDictionary
@@ -52,7 +52,7 @@ namespace TELTATRO.PluginEngineKit
 
             // The plugin command is passed through PluginCommandWrapper rather than set directly
             // on the button.
-            var result = new Microsoft.Windows.Controls.Ribbon.RibbonButton
+            var result = new System.Windows.Controls.Ribbon.RibbonButton
             {
                 Label = label,
                 Command = new PluginCommandWrapper(command),
@@ -96,7 +96,7 @@ namespace TELTATRO.PluginEngineKit
         /// </summary>
         public Button AddRibbonButton(TELTATRO.PluginAPIKit.IRibbonControlData dataContext)
         {
-            var button = new Microsoft.Windows.Controls.Ribbon.RibbonButton();
+            var button = new System.Windows.Controls.Ribbon.RibbonButton();
             button.DataContext = dataContext;
             mGroup.Items.Add(button);
 
@@ -115,7 +115,7 @@ namespace TELTATRO.PluginEngineKit
                 image = new BitmapImage(TELTATRO.PluginEngineKit.PluginRibbon.BuildResourceUri(imagePath));
             }
 
-            var ribbonMenuButton = new Microsoft.Windows.Controls.Ribbon.RibbonMenuButton
+            var ribbonMenuButton = new System.Windows.Controls.Ribbon.RibbonMenuButton
             {
                 Label = label,
                 LargeImageSource = (size == TELTATRO.PluginAPIKit.RibbonIconSize.Large ? image : null),
@@ -148,7 +148,7 @@ namespace TELTATRO.PluginEngineKit
         /// </summary>
         public TELTATRO.PluginAPIKit.IRibbonMenu AddRibbonMenuButton(TELTATRO.PluginAPIKit.IRibbonMenuData dataContext)
         {
-            var ribbonMenuButton = new Microsoft.Windows.Controls.Ribbon.RibbonMenuButton();
+            var ribbonMenuButton = new System.Windows.Controls.Ribbon.RibbonMenuButton();
             ribbonMenuButton.DataContext = dataContext;
             ribbonMenuButton.ItemsSource = dataContext.ControlDataCollection;
             mGroup.Items.Add(ribbonMenuButton);
@@ -171,7 +171,7 @@ namespace TELTATRO.PluginEngineKit
                 image = new BitmapImage(TELTATRO.PluginEngineKit.PluginRibbon.BuildResourceUri(imagePath));
             }
 
-            var ribbonSplitButton = new Microsoft.Windows.Controls.Ribbon.RibbonSplitButton
+            var ribbonSplitButton = new System.Windows.Controls.Ribbon.RibbonSplitButton
             {
                 Label = label,
                 Command = new PluginCommandWrapper(command),
@@ -213,7 +213,7 @@ namespace TELTATRO.PluginEngineKit
 
         public TELTATRO.PluginAPIKit.IRibbonMenu AddRibbonSplitMenuButton(TELTATRO.PluginAPIKit.IRibbonMenuData dataContext)
         {
-            var ribbonSplitButton = new Microsoft.Windows.Controls.Ribbon.RibbonSplitButton();
+            var ribbonSplitButton = new System.Windows.Controls.Ribbon.RibbonSplitButton();
             ribbonSplitButton.DataContext = dataContext;
             ribbonSplitButton.ItemsSource = dataContext.ControlDataCollection;
             mGroup.Items.Add(ribbonSplitButton);
@@ -235,7 +235,7 @@ namespace TELTATRO.PluginEngineKit
                 image = new BitmapImage(TELTATRO.PluginEngineKit.PluginRibbon.BuildResourceUri(imagePath));
             }
 
-            var ribbonComboBox = new Microsoft.Windows.Controls.Ribbon.RibbonComboBox
+            var ribbonComboBox = new System.Windows.Controls.Ribbon.RibbonComboBox
             {
                 Label = label,
                 LargeImageSource = (size == TELTATRO.PluginAPIKit.RibbonIconSize.Large ? image : null),
@@ -248,7 +248,7 @@ namespace TELTATRO.PluginEngineKit
 
             // The command goes on the gallery, not on the combo box, so it fires when a gallery
             // entry is selected.
-            var gallery = new Microsoft.Windows.Controls.Ribbon.RibbonGallery
+            var gallery = new System.Windows.Controls.Ribbon.RibbonGallery
             {
                 Command = new PluginCommandWrapper(command),
                 CommandParameter = commandParameter
@@ -257,7 +257,7 @@ namespace TELTATRO.PluginEngineKit
             // to the category, not to the combo box.
             ribbonComboBox.Items.Add(gallery);
 
-            var category = new Microsoft.Windows.Controls.Ribbon.RibbonGalleryCategory();
+            var category = new System.Windows.Controls.Ribbon.RibbonGalleryCategory();
             gallery.Items.Add(category);
 
             mGroup.Items.Add(ribbonComboBox);
@@ -294,18 +294,18 @@ namespace TELTATRO.PluginEngineKit
         /// </summary>
         public TELTATRO.PluginAPIKit.IRibbonComboBox AddRibbonCombobox(TELTATRO.PluginAPIKit.IRibbonMenuData dataContext)
         {
-            var ribbonComboBox = new Microsoft.Windows.Controls.Ribbon.RibbonComboBox();
+            var ribbonComboBox = new System.Windows.Controls.Ribbon.RibbonComboBox();
             ribbonComboBox.DataContext = dataContext;
             ribbonComboBox.IsEditable = true;
             PluginResources.SetComboBoxStyle(ribbonComboBox);
             
-            var gallery = new Microsoft.Windows.Controls.Ribbon.RibbonGallery();
+            var gallery = new System.Windows.Controls.Ribbon.RibbonGallery();
             // dataContext.Command is wrapped like the direct overloads do. No command parameter is
             // set.
             gallery.Command = new PluginCommandWrapper(dataContext.Command);
             ribbonComboBox.Items.Add(gallery);
             
-            var category = new Microsoft.Windows.Controls.Ribbon.RibbonGalleryCategory();
+            var category = new System.Windows.Controls.Ribbon.RibbonGalleryCategory();
             category.ItemsSource = dataContext.ControlDataCollection;
             category.HeaderVisibility = Visibility.Collapsed;
             gallery.Items.Add(category);
@@ -322,7 +322,7 @@ namespace TELTATRO.PluginEngineKit
         /// </summary>
         public System.Windows.Controls.CheckBox AddRibbonCheckbox(string label, ICommand command, object commandParameter, string toolTipTitle, string toolTipDescription, string keyTip)
         {
-            var checkbox = new Microsoft.Windows.Controls.Ribbon.RibbonCheckBox
+            var checkbox = new System.Windows.Controls.Ribbon.RibbonCheckBox
             {
                 Label = label,
                 Command = new PluginCommandWrapper(command),
@@ -357,7 +357,7 @@ namespace TELTATRO.PluginEngineKit
         /// </summary>
         public System.Windows.Controls.CheckBox AddRibbonCheckbox(TELTATRO.PluginAPIKit.IRibbonControlData dataContext)
         {
-            var checkbox = new Microsoft.Windows.Controls.Ribbon.RibbonCheckBox();
+            var checkbox = new System.Windows.Controls.Ribbon.RibbonCheckBox();
             checkbox.DataContext = dataContext;
             mGroup.Items.Add(checkbox);
             return checkbox;
@@ -377,7 +377,7 @@ namespace TELTATRO.PluginEngineKit
                 image = new BitmapImage(TELTATRO.PluginEngineKit.PluginRibbon.BuildResourceUri(imagePath));
             }
 
-            var ribbonToggleButton = new Microsoft.Windows.Controls.Ribbon.RibbonToggleButton
+            var ribbonToggleButton = new System.Windows.Controls.Ribbon.RibbonToggleButton
             {
                 Label = label,
                 Command = new PluginCommandWrapper(command),
@@ -418,7 +418,7 @@ namespace TELTATRO.PluginEngineKit
         /// </summary>
         public ToggleButton AddRibbonToggleButton(TELTATRO.PluginAPIKit.IRibbonControlData dataContext)
         {
-            var ribbonToggleButton = new Microsoft.Windows.Controls.Ribbon.RibbonToggleButton();
+            var ribbonToggleButton = new System.Windows.Controls.Ribbon.RibbonToggleButton();
             ribbonToggleButton.DataContext = dataContext;
             mGroup.Items.Add(ribbonToggleButton);
 

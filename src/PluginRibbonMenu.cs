@@ -12,11 +12,11 @@ namespace TELTATRO.PluginEngineKit
     /// </summary>
     public class PluginRibbonMenu : TELTATRO.PluginAPIKit.IRibbonMenu
     {
-        private Microsoft.Windows.Controls.Ribbon.RibbonMenuButton mMenuButton;
+        private System.Windows.Controls.Ribbon.RibbonMenuButton mMenuButton;
 
         #region  Ctors
         
-        public PluginRibbonMenu(Microsoft.Windows.Controls.Ribbon.RibbonMenuButton control)
+        public PluginRibbonMenu(System.Windows.Controls.Ribbon.RibbonMenuButton control)
         {
             mMenuButton = control;
         }
@@ -38,7 +38,7 @@ namespace TELTATRO.PluginEngineKit
                 image = new BitmapImage(TELTATRO.PluginEngineKit.PluginRibbon.BuildResourceUri(imagePath));
             }
 
-            var result = new Microsoft.Windows.Controls.Ribbon.RibbonMenuItem
+            var result = new System.Windows.Controls.Ribbon.RibbonMenuItem
             {
                 Header = label,
                 Command = new PluginCommandWrapper(command),
@@ -54,7 +54,7 @@ namespace TELTATRO.PluginEngineKit
         /// </summary>
         public void AddSeparator()
         {
-            Microsoft.Windows.Controls.Ribbon.RibbonSeparator seperator = new Microsoft.Windows.Controls.Ribbon.RibbonSeparator();
+            System.Windows.Controls.Ribbon.RibbonSeparator seperator = new System.Windows.Controls.Ribbon.RibbonSeparator();
             mMenuButton.Items.Add(seperator);
         }
 

@@ -10,14 +10,14 @@ namespace TELTATRO.PluginEngineKit
     /// </summary>
     public class PluginRibbonTab : TELTATRO.PluginAPIKit.IRibbonTab
     {
-        private Microsoft.Windows.Controls.Ribbon.Ribbon mParentRibbon;
-        private Microsoft.Windows.Controls.Ribbon.RibbonTab mTab;
+        private System.Windows.Controls.Ribbon.Ribbon mParentRibbon;
+        private System.Windows.Controls.Ribbon.RibbonTab mTab;
         
-        public PluginRibbonTab(string header, Microsoft.Windows.Controls.Ribbon.Ribbon ribbon, string keyTip)
+        public PluginRibbonTab(string header, System.Windows.Controls.Ribbon.Ribbon ribbon, string keyTip)
         {
             mParentRibbon = ribbon;
 
-            mTab = new Microsoft.Windows.Controls.Ribbon.RibbonTab
+            mTab = new System.Windows.Controls.Ribbon.RibbonTab
             {
                 Header = header,
                 KeyTip = keyTip

@@ -4,7 +4,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Imaging;
 using System.Windows.Input;
 
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 using TELTATRO.PluginAPIKit;
 using TELTATRO.XmlTextWpfKit;
