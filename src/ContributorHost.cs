@@ -9,7 +9,7 @@ namespace TELTATRO.PluginEngineKit
     public class ContributorHost:LicensedHost,IHost
     {
         private EditorContext mEditorContext;
-        private NavigationContext mNavContext;
+        private INavContext mNavContext;
         private CompilerContext mCompilerContext;
 
         public ContributorHost()

@@ -10,7 +10,7 @@ namespace TELTATRO.PluginEngineKit
     public class FlareHost:LicensedHost, IHost
     {
         private EditorContext mEditorContext;
-        private NavigationContext mNavContext;
+        private INavContext mNavContext;
         private CompilerContext mCompilerContext;
 
         public FlareHost()

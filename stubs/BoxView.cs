@@ -80,7 +80,7 @@ namespace TELTATRO.XmlTextKit
             get { return CurrentXmlDocument.DocumentElement; }
         }
 
-        internal string Text
+        internal string DocumentText
         {
             get { return string.Concat(XmlPosition.TextNodes(Root).Select(t => t.Value)); }
         }
@@ -102,7 +102,7 @@ namespace TELTATRO.XmlTextKit
 
         public FindSelection Find(string text)
         {
-            int index = string.IsNullOrEmpty(text) ? -1 : Text.IndexOf(text, StringComparison.Ordinal);
+            int index = string.IsNullOrEmpty(text) ? -1 : DocumentText.IndexOf(text, StringComparison.Ordinal);
             if (index < 0)
                 return null;
             return new FindSelection(new XmlNodeRange(PathAt(index, false), PathAt(index + text.Length, true)));
@@ -153,7 +153,7 @@ namespace TELTATRO.XmlTextKit
 
         public string GetSelectedText(bool formatted)
         {
-            return Text.Substring(SelectionStart, SelectionEnd - SelectionStart);
+            return DocumentText.Substring(SelectionStart, SelectionEnd - SelectionStart);
         }
 
         /// <summary>Puts the text in place of the selection, as one operation, and leaves the caret after it.</summary>

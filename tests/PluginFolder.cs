@@ -3,6 +3,7 @@ using System.CodeDom.Compiler;
 using System.IO;
 using Microsoft.CSharp;
 using TELTATRO.AppKit;
+using TELTATRO.PluginEngineKit;
 using TELTATRO.CoreKit;
 using TELTATRO.PluginAPIKit;
 
@@ -44,6 +45,16 @@ namespace TELTATRO.PluginEngineKit.Tests
                 + " public bool IsActivated { get { return mActive; } }\n"
                 + " public void Execute() { " + execute + " mActive = true; }\n"
                 + " public void Stop() { mActive = false; }\n}\n";
+        }
+
+        /// <summary>The host that the engine hands to a plugin, under a fresh root editor.</summary>
+        public static IHost Host(string product = "Flare")
+        {
+            Reset(product);
+            string id = "P" + Guid.NewGuid().ToString("N");
+            Add(id, Plugin(id));
+            object plugin = new PluginEngine().Plugins[0];
+            return (IHost)plugin.GetType().GetField("Host").GetValue(null);
         }
 
         /// <summary>Compiles the source into plugins:folder/folder.dll.</summary>
