@@ -36,6 +36,8 @@ namespace TELTATRO.XmlTextKit
         /// <summary>The variables the host defines for the project, by their long names.</summary>
         public Dictionary<string, string> Variables { get; } = new Dictionary<string, string>();
 
+        public int RefreshCount { get; private set; }
+
         public event EventHandler ContentChanged;
         public event MouseEventHandler BoxViewMouseDown;
         public event KeyEventHandler ProcessKeyCmd;
@@ -62,6 +64,12 @@ namespace TELTATRO.XmlTextKit
         {
             base.OnKeyUp(e);
             ProcessKeyUp?.Invoke(this, e);
+        }
+
+        public override void Refresh()
+        {
+            base.Refresh();
+            RefreshCount++;
         }
 
         public Operation StartOperation(string name)

@@ -43,12 +43,12 @@ namespace TELTATRO.XmlEditorKit
             Text = Path.GetFileName(url.ToFileSystemPath());
             // The panel order read at open says which view is in front.
             IsSplitViewEditorActive = Registry.Shared.GetString("XmlEditor/UI/SE/Panel1", "Panel1") == "Panel2";
-            CurrentView = new BoxView(this, Load());
+            CurrentView = new BoxView(this, ReadDocument());
             ActivePane = new XmlEditorPane();
             ActivePane.Focus(IsSplitViewEditorActive ? (Control)mCodeEditor : CurrentView);
         }
 
-        XmlDocument Load()
+        XmlDocument ReadDocument()
         {
             var document = new XmlDocument();
             document.Load(CurrentUrl.ToFileSystemPath());
@@ -98,6 +98,7 @@ namespace TELTATRO.XmlEditorKit
             CurrentLayout.WithinSave = true;
             try
             {
+                CurrentView.ChangeTracker.WriteHeader(CurrentView.CurrentXmlDocument, null);
                 CurrentView.CurrentXmlDocument.Save(path);
             }
             finally
