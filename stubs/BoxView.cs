@@ -310,9 +310,17 @@ namespace TELTATRO.XmlTextKit
             return new BoxSelection(mLayout, PrimaryFromPath?.Clone(), PrimaryToPath?.Clone());
         }
 
+        /// <summary>The text node that holds the point a path names, which may name an element and an
+        /// offset into its text.</summary>
+        internal XmlNode TextAt(XmlNodePath path, bool atEnd)
+        {
+            XmlElement root = Document.DocumentElement;
+            return new XmlPosition(root, path.ToCharacterFromPosition(root).Position).ToNodePath(atEnd).ToNode(Document, 1);
+        }
+
         XmlNode StartNode
         {
-            get { return IsEmpty ? null : PrimaryFromPath.ToNode(Document, 1); }
+            get { return IsEmpty ? null : TextAt(PrimaryFromPath, false); }
         }
 
         /// <summary>The text nodes that the selection covers, or the one the caret is in.</summary>
@@ -368,7 +376,7 @@ namespace TELTATRO.XmlTextKit
             {
                 if (IsEmpty)
                     return null;
-                XmlElement from = GenericSelection.BlockOf(StartNode), to = GenericSelection.BlockOf(PrimaryToPath.ToNode(Document, 1));
+                XmlElement from = GenericSelection.BlockOf(StartNode), to = GenericSelection.BlockOf(TextAt(PrimaryToPath, true));
                 return from != null && from == to ? new Box(from) : null;
             }
         }
@@ -491,8 +499,7 @@ namespace TELTATRO.XmlTextKit
             BoxSelection selection = view.BoxSelection;
             if (selection.PrimaryFromPath == null || selection.PrimaryToPath == null)
                 return;
-            XmlDocument document = view.CurrentXmlDocument;
-            XmlElement from = Cell(selection.PrimaryFromPath.ToNode(document, 1)), to = Cell(selection.PrimaryToPath.ToNode(document, 1));
+            XmlElement from = Cell(selection.TextAt(selection.PrimaryFromPath, false)), to = Cell(selection.TextAt(selection.PrimaryToPath, true));
             if (from == null || to == null || from == to || Table(from) != Table(to))
                 return;
             List<XmlElement> cells = Table(from).GetElementsByTagName("*").OfType<XmlElement>()
