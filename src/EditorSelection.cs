@@ -238,9 +238,7 @@ namespace TELTATRO.PluginEngineKit
                     bool trackChangesOldVal = mParentBoxView.TrackChanges;
                     mParentBoxView.TrackChanges = mTrackChange;
                     // The size is sent as a CSS-style point length, so 10.5 becomes "10.5pt".
-                    // ToString follows the current culture and can write a comma as the decimal
-                    // mark.
-                    string pointSize = size.ToString() + "pt";
+                    string pointSize = size.ToString(System.Globalization.CultureInfo.InvariantCulture) + "pt";
 
                     this.mXmlEditor.TryInvokeInMainThread(
                         this.mParentBoxView,

@@ -327,10 +327,7 @@ namespace TELTATRO.AppKit
         bool OnCommand(CommandContext cc);
     }
 
-    public class CommandContext
-    {
-        public Command Command { get; set; }
-    }
+    public class CommandContext { }
 
     /// <summary>A command of the host that runs on a target, such as a box view.</summary>
     public abstract class Command

@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Globalization;
+using System.Threading;
 using System.Linq;
 using System.Xml;
 using TELTATRO.PluginAPIKit;
@@ -48,7 +50,16 @@ namespace TELTATRO.PluginEngineKit.Tests
             Assert.Equal("note", Selection.GetStyle());
             Assert.True(Selection.ChangeFontFamily("Arial"));
             Assert.Equal("Arial", Selection.GetFontFamily());
-            Assert.True(Selection.ChangeFontSize(10.5f));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(Selection.ChangeFontSize(10.5f));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             Assert.Equal(10.5f, Selection.GetFontSize());
             Assert.True(Selection.ChangeForeColor(Color.Red) && Selection.ChangeBackColor(Color.Blue));
             Assert.Equal(Color.Red.ToArgb(), Selection.GetForeColor().ToArgb());
