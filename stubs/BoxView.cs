@@ -190,7 +190,7 @@ namespace TELTATRO.XmlTextKit
             }
         }
 
-        /// <summary>Wraps the selected text in a new element made by create, one per text node it
+        /// <summary>Wraps the selected text in a new element that setUp completes, one per text node it
         /// crosses, as one operation, and selects the wrapped text.</summary>
         internal void WrapSelection(string name, Action<XmlElement> setUp)
         {

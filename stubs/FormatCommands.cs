@@ -1,10 +1,8 @@
 // Stand-in for the host application's format commands (TELTATRO.XmlTextKit): each changes the selected
 // text of the box view's XmlDocument as one operation, wrapping it in an element or a span with a
 // class or style property, or taking that formatting off again.
-using System;
 using System.Drawing;
 using System.Linq;
-using System.Xml;
 using TELTATRO.AppKit;
 
 namespace TELTATRO.XmlTextKit

@@ -3,14 +3,9 @@
 // view commands. It computes everything from the loaded XML and the selection; it draws nothing.
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Text;
-using System.Windows.Forms;
 using System.Xml;
-using TELTATRO.AppKit;
-using TELTATRO.CoreKit;
 using TELTATRO.CssKit;
 using TELTATRO.XmlKit;
 

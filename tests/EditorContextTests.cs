@@ -2,7 +2,6 @@ using System.Linq;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
 using TELTATRO.PluginAPIKit;
-using TELTATRO.XmlEditorKit;
 using TELTATRO.XmlTextKit;
 using Xunit;
 

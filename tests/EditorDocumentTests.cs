@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
-using TELTATRO.AppKit;
-using TELTATRO.CoreKit;
 using TELTATRO.PluginAPIKit;
 using TELTATRO.XmlEditorKit;
 using TELTATRO.XmlTextKit;

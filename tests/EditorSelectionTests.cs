@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml;
 using TELTATRO.PluginAPIKit;
 using TELTATRO.XmlEditorKit;
-using TELTATRO.XmlKit;
 using TELTATRO.XmlTextKit;
 using Xunit;
 using Application = TELTATRO.AppKit.Application;

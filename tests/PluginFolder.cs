@@ -3,7 +3,6 @@ using System.CodeDom.Compiler;
 using System.IO;
 using Microsoft.CSharp;
 using TELTATRO.AppKit;
-using TELTATRO.PluginEngineKit;
 using TELTATRO.CoreKit;
 using TELTATRO.PluginAPIKit;
 
