@@ -65,11 +65,6 @@ namespace TELTATRO.CoreKit
             string extension = Path.GetExtension(mText);
             return extensions.Any(e => string.Equals(e, extension, StringComparison.OrdinalIgnoreCase));
         }
-
-        public override string ToString()
-        {
-            return mText;
-        }
     }
 
     public class UrlEventArgs : EventArgs

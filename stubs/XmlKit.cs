@@ -118,11 +118,6 @@ namespace TELTATRO.XmlKit
         {
             return mIndexes.Aggregate(17, (h, i) => h * 31 + i);
         }
-
-        public override string ToString()
-        {
-            return "[" + string.Join(",", mIndexes) + "]";
-        }
     }
 
     public class XmlNodeRange

@@ -21,10 +21,8 @@ namespace TELTATRO.PluginEngineKit.Tests
 
         public EditorDocumentTests()
         {
-            IEditorContext context = PluginFolder.Host().GetEditorContext();
             mPath = Topics.Write(EditorContextTests.Topic);
-            context.OpenDocument(mPath);
-            mDocument = context.GetActiveDocument();
+            mDocument = Topics.Open(mPath);
             mEditor = (XmlEditor)Application.Shared.PrimaryEditor.FindActiveEditor();
         }
 

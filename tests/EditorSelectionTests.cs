@@ -20,9 +20,7 @@ namespace TELTATRO.PluginEngineKit.Tests
 
         public EditorSelectionTests()
         {
-            IEditorContext context = PluginFolder.Host().GetEditorContext();
-            context.OpenDocument(Topics.Write(EditorContextTests.Topic));
-            mDocument = context.GetActiveDocument();
+            mDocument = Topics.Open(Topics.Write(EditorContextTests.Topic));
             mDocument.ContentChanged += (s, e) => mChanged++;
             mView = ((XmlEditor)Application.Shared.PrimaryEditor.FindActiveEditor()).CurrentView;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using TELTATRO.PluginAPIKit;
 
 namespace TELTATRO.PluginEngineKit.Tests
 {
@@ -11,6 +12,14 @@ namespace TELTATRO.PluginEngineKit.Tests
             string path = Path.Combine(Path.GetTempPath(), "topic-" + Guid.NewGuid().ToString("N") + ".htm");
             File.WriteAllText(path, xml);
             return path;
+        }
+
+        /// <summary>Opens the topic through a fresh host's editor context and gives the active document.</summary>
+        public static IDocument Open(string path)
+        {
+            IEditorContext context = PluginFolder.Host().GetEditorContext();
+            context.OpenDocument(path);
+            return context.GetActiveDocument();
         }
     }
 }
