@@ -85,10 +85,15 @@ namespace TELTATRO.PluginEngineKit
 		#region ICompilerContext
 		public void Dispose()
 		{
-			// Only editor handlers are released here; project compile subscriptions stay until
-			// that project closes.
 			mRootEditor.FileOpened -= FileOpenedHandler;
 			mRootEditor.ProjectClosing -= ProjectClosingHandler;
+			// The current project's compile events are released too.
+			CatapultProject project = mRootEditor.GetCurrentProject() as CatapultProject;
+			if (project != null)
+			{
+				project.CompileStart -= Project_CompileStart;
+				project.CompileComplete -= Project_CompileComplete;
+			}
 		}
 		#endregion
 

@@ -46,8 +46,8 @@ namespace TELTATRO.PluginEngineKit
         }
 
         /// <summary>
-        /// The compiler context is not disposed here. Cached contexts are set to null, so asking
-        /// again after Dispose creates new ones.
+        /// Cached contexts are disposed and set to null, so asking again after Dispose creates new
+        /// ones.
         /// </summary>
         public void Dispose()
         {
@@ -61,6 +61,12 @@ namespace TELTATRO.PluginEngineKit
 			{
                     mNavContext.Dispose();
                     mNavContext = null;
+			}
+
+			if (mCompilerContext != null)
+			{
+                    mCompilerContext.Dispose();
+                    mCompilerContext = null;
 			}
         }
     }

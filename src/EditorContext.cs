@@ -188,8 +188,11 @@ namespace TELTATRO.PluginEngineKit
         {
             ValidationEventHandler schemaValidation = delegate(object sender, ValidationEventArgs e) { Console.WriteLine(e.Message); };
             Url schemaXml = new Url("resources:TorbeTraSchema.xsd", UrlParseOptions.Default, UriKind.RelativeOrAbsolute);
-            XmlSchema torbeTraSchema = XmlSchema.Read(new StreamReader(schemaXml.ToFileSystemPath()), schemaValidation);
-            return torbeTraSchema;
+            using (StreamReader reader = new StreamReader(schemaXml.ToFileSystemPath()))
+            {
+                XmlSchema torbeTraSchema = XmlSchema.Read(reader, schemaValidation);
+                return torbeTraSchema;
+            }
         }
 
         /// <summary>
@@ -241,19 +244,24 @@ namespace TELTATRO.PluginEngineKit
                    }
                }
                
-            mRootEditor.Open(url);
-            
-            // Afterwards the registry is restored to the order read before the call. If Open
-            // throws, the swapped values remain.
-            if (prevPanelCode == PanelType.Panel1)
+            try
             {
-                r.Set("XmlEditor/UI/SE/Panel1", "Panel1");
-                r.Set("XmlEditor/UI/SE/Panel2", "Panel2");
+                mRootEditor.Open(url);
             }
-            else
+            finally
             {
-                r.Set("XmlEditor/UI/SE/Panel1", "Panel2");
-                r.Set("XmlEditor/UI/SE/Panel2", "Panel1");
+                // Afterwards the registry is restored to the order read before the call, also when
+                // Open throws.
+                if (prevPanelCode == PanelType.Panel1)
+                {
+                    r.Set("XmlEditor/UI/SE/Panel1", "Panel1");
+                    r.Set("XmlEditor/UI/SE/Panel2", "Panel2");
+                }
+                else
+                {
+                    r.Set("XmlEditor/UI/SE/Panel1", "Panel2");
+                    r.Set("XmlEditor/UI/SE/Panel2", "Panel1");
+                }
             }
 
             return new EditorDocument(mRootEditor.FindContainedEditorByDisplayUrl(url) as XmlEditor);
@@ -322,7 +330,7 @@ namespace TELTATRO.PluginEngineKit
                 {
                     // The context switches only when the file path differs, so reactivating the
                     // same file does not raise DocumentSwitched.
-                    if (editor.CurrentUrl != null && editor.CurrentUrl.ToFileSystemPath() != mCurrentXmlEditor.CurrentUrl.ToFileSystemPath())
+                    if (editor.CurrentUrl != null && editor.CurrentUrl.ToFileSystemPath() != mCurrentXmlEditor.CurrentUrl?.ToFileSystemPath())
                     {
                         SwitchContext(editor);
                     }
@@ -343,7 +351,7 @@ namespace TELTATRO.PluginEngineKit
                 }
                 else
                 {
-                    if (editor.CurrentUrl != null && editor.CurrentUrl.ToFileSystemPath() != mCurrentXmlEditor.CurrentUrl.ToFileSystemPath())
+                    if (editor.CurrentUrl != null && editor.CurrentUrl.ToFileSystemPath() != mCurrentXmlEditor.CurrentUrl?.ToFileSystemPath())
                     {
                         SwitchContext(editor);
                     }

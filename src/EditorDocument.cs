@@ -57,6 +57,7 @@ namespace TELTATRO.PluginEngineKit
         EventHandler mShowChangesChangedHandler;
         EventHandler mCheckingInHandler;
         EventHandler mCurrentEditorViewChangedHandler;
+        EventHandler mCurrentViewReloadedHandler;
         #endregion
         
         #region Public Events
@@ -116,37 +117,36 @@ namespace TELTATRO.PluginEngineKit
             mCurrentEditorViewChangedHandler = new EventHandler(ActivePane_FocusedControlChanged);
             mXmlEditor.ActivePane.FocusedControlChanged += mCurrentEditorViewChangedHandler;
             
-            // With no view at this point, the view handler fields stay null until a reload. Adding
-            // a null delegate to an event does nothing, so a later reload attaches nothing for
-            // them.
+            // The view handlers are made even with no view at this point, so that a later reload
+            // attaches them.
+            mContentChangedHandler = new EventHandler(mCurrentView_ContentChanged);
+            mMouseClickHandler = new MouseEventHandler(mCurrentView_MouseClick);
+            mMouseDoubleClickHandler = new MouseEventHandler(mCurrentView_MouseDoubleClick);
+            mPreviewKeyDownHandler = new PreviewKeyDownEventHandler(mCurrentView_PreviewKeyDown);
+            mKeyDownHandler = new KeyEventHandler(mCurrentView_KeyDown);
+            mKeyUpHandler = new KeyEventHandler(mCurrentView_KeyUp);
+            mMouseHoverHandler = new EventHandler(mCurrentView_MouseHover);
+            mMouseMoveHandler = new MouseEventHandler(mCurrentView_MouseMove);
+            mEnableLocksChangedHandler = new EventHandler(mBoxView_EnableLocksChanged);
+            mShowLocksChangedHandler = new EventHandler(mBoxView_ShowLocksChanged);
+            mShowChangesChangedHandler = new EventHandler(Settings_ShowChangesChanged);
             if (mBoxView != null)
             {
-                mContentChangedHandler = new EventHandler(mCurrentView_ContentChanged);
                 mBoxView.ContentChanged += mContentChangedHandler;
-                mMouseClickHandler = new MouseEventHandler(mCurrentView_MouseClick);
                 mBoxView.BoxViewMouseDown += mMouseClickHandler;
-                mMouseDoubleClickHandler = new MouseEventHandler(mCurrentView_MouseDoubleClick);
                 mBoxView.MouseDoubleClick += mMouseDoubleClickHandler;
-                mPreviewKeyDownHandler = new PreviewKeyDownEventHandler(mCurrentView_PreviewKeyDown);
                 mBoxView.PreviewKeyDown += mPreviewKeyDownHandler;
-                mKeyDownHandler = new KeyEventHandler(mCurrentView_KeyDown);
                 mBoxView.ProcessKeyCmd += mKeyDownHandler;
-                mKeyUpHandler = new KeyEventHandler(mCurrentView_KeyUp);
                 mBoxView.ProcessKeyUp += mKeyUpHandler;
-                mMouseHoverHandler = new EventHandler(mCurrentView_MouseHover);
                 mBoxView.MouseHover += mMouseHoverHandler;
-                mMouseMoveHandler = new MouseEventHandler(mCurrentView_MouseMove);
                 mBoxView.MouseMove += mMouseMoveHandler;            
-                mEnableLocksChangedHandler = new EventHandler(mBoxView_EnableLocksChanged);
                 mBoxView.Settings.EnableLocksChanged += mEnableLocksChangedHandler;
-                mShowLocksChangedHandler = new EventHandler(mBoxView_ShowLocksChanged);
                 mBoxView.Settings.ShowLocksChanged += mShowLocksChangedHandler;
-                mShowChangesChangedHandler = new EventHandler(Settings_ShowChangesChanged);
                 mBoxView.CurrentLayout.Settings.ShowChangesChanged += mShowChangesChangedHandler;
             }
 
-            // This handler is not stored in a field, so CleanUp never detaches it.
-            mXmlEditor.CurrentViewReloaded += new EventHandler(mXmlEditor_CurrentViewReloaded);
+            mCurrentViewReloadedHandler = new EventHandler(mXmlEditor_CurrentViewReloaded);
+            mXmlEditor.CurrentViewReloaded += mCurrentViewReloadedHandler;
         }
         
         #endregion
@@ -187,11 +187,11 @@ namespace TELTATRO.PluginEngineKit
         
         /// <summary>
         /// Detaches every stored delegate from the editor and from the view that is current now.
-        /// Handlers attached to views replaced by earlier reloads stay attached. mBoxView must not
-        /// be null here, or this throws.
+        /// Handlers attached to views replaced by earlier reloads stay attached.
         /// </summary>
         public void CleanUp()
         {
+            mXmlEditor.CurrentViewReloaded -= mCurrentViewReloadedHandler;
             mXmlEditor.FormClosed -= mFormClosedHandler;
             mXmlEditor.OnSavedEvent -= mEditorSavedHandler;
             mXmlEditor.OnSavedAsEvent -= mEditorSavedAsHandler;
@@ -202,6 +202,10 @@ namespace TELTATRO.PluginEngineKit
             mXmlEditor.OnCheckingIn -= mCheckingInHandler;
             mXmlEditor.ActivePane.FocusedControlChanged -= mCurrentEditorViewChangedHandler;
             
+            if (mBoxView == null)
+            {
+                return;
+            }
             mBoxView.ContentChanged -= mContentChangedHandler;
             mBoxView.BoxViewMouseDown -= mMouseClickHandler;
             mBoxView.MouseDoubleClick -= mMouseDoubleClickHandler;
@@ -619,7 +623,7 @@ namespace TELTATRO.PluginEngineKit
         
         public string GetSourceUrl()
         {
-            return mXmlEditor.CurrentUrl.ToSystemUri().LocalPath;
+            return mXmlEditor.CurrentUrl?.ToSystemUri().LocalPath;
         }
         
         /// <summary>
@@ -922,7 +926,7 @@ namespace TELTATRO.PluginEngineKit
         #region Helper Methods
         
         /// <summary>
-        /// Expects the body element to be the last child of the document's first child, compared
+        /// Expects the body element to be the last child of the document element, compared
         /// without regard to case; otherwise it returns null. Tables become tab-separated rows, and
         /// every other leaf ends its own line.
         /// </summary>
@@ -930,7 +934,7 @@ namespace TELTATRO.PluginEngineKit
         {
             StringBuilder sb = new StringBuilder();
             
-            XmlNode bodyNode = xmlDocument.FirstChild.LastChild;
+            XmlNode bodyNode = xmlDocument.DocumentElement.LastChild;
             if ( string.Compare(bodyNode.Name, "body", true) == 0 )
             {
                 foreach (XmlNode node in bodyNode.ChildNodes)

@@ -457,9 +457,15 @@ namespace TELTATRO.PluginEngineKit
                 bool trackChangesOldVal = mParentBoxView.TrackChanges;
                 mParentBoxView.TrackChanges = mTrackChange;
 
-                this.mParentBoxView.SelectedText = value;
-                result = true;
-                mParentBoxView.TrackChanges = trackChangesOldVal;
+                try
+                {
+                    this.mParentBoxView.SelectedText = value;
+                    result = true;
+                }
+                finally
+                {
+                    mParentBoxView.TrackChanges = trackChangesOldVal;
+                }
                 UpdateTrackChange();
             }
             catch

@@ -43,8 +43,8 @@ namespace TELTATRO.PluginEngineKit
         }
 
         /// <summary>
-        /// The compiler context is not disposed. After this, the next request for a context creates
-        /// a new one.
+        /// The cached contexts are disposed. After this, the next request for a context creates a
+        /// new one.
         /// </summary>
         public void Dispose()
         {
@@ -58,6 +58,12 @@ namespace TELTATRO.PluginEngineKit
             {
                 mNavContext.Dispose();
                 mNavContext = null;
+            }
+
+            if (mCompilerContext != null)
+            {
+                mCompilerContext.Dispose();
+                mCompilerContext = null;
             }
         }
     }

@@ -85,8 +85,8 @@ namespace TELTATRO.PluginEngineKit
 			var clickedColumn = e.ColumnIndex;
 			var clickedRow = e.RowIndex;
 
-			// Header clicks give RowIndex -1; this handler assumes only body cells reach it.
-			if (mPluginGridView.Columns[clickedColumn].Name == _GRIDENABLECOL)
+			// Header clicks give RowIndex or ColumnIndex -1 and are ignored.
+			if (clickedRow >= 0 && clickedColumn >= 0 && mPluginGridView.Columns[clickedColumn].Name == _GRIDENABLECOL)
 			{
 				string pluginName = mPluginGridView.Rows[clickedRow].Cells[_GRIDNAMECOL].Value.ToString();
 				// Matches on name, so plugins sharing a name resolve to the first; First throws if

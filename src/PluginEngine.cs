@@ -47,8 +47,8 @@ namespace TELTATRO.PluginEngineKit
 						}
 						catch
 						{
-							// Any failure to load a DLL, or in any plugin it contains, is skipped
-							// silently. Plugins already added from that DLL stay in the list.
+							// Any failure to load a DLL or to list its types is skipped silently.
+							// Plugins already added from that DLL stay in the list.
 							continue; //Not well formed assembly, just ignore
 						}
 					}
@@ -75,8 +75,9 @@ namespace TELTATRO.PluginEngineKit
 					return Assembly.LoadFile(localName);
 				return null;
 			};
-			// The handler is attached only while types are enumerated and plugins are created;
-			// dependencies resolved after it is removed must come from elsewhere.
+			// The handler stays attached while plugins from this assembly are listed, so their
+			// dependencies still resolve when they are executed or stopped later.
+			int pluginCount = Plugins.Count;
 			AppDomain.CurrentDomain.AssemblyResolve += h;
 			try
 			{
@@ -85,18 +86,26 @@ namespace TELTATRO.PluginEngineKit
 					//We only want classes, and types which implement the base IPlugin plugin API type.
 					if (t.IsClass && !t.IsNotPublic && (Array.Exists(t.GetInterfaces(), x => x == typeof(PluginAPIKit.IPlugin))))
 					{
-						object o = Activator.CreateInstance(t);
-						//Give this plugin a way to interact with the host application in a limited way.
-						//We will add the plugin to the collection after we initialize it.
-						((PluginAPIKit.IPlugin)o).Initialize(HostFactory.CreateInstance(mRegistryKey));
-						// A plugin whose Initialize throws is never added to the list.
-						Plugins.Add(o);
+						try
+						{
+							object o = Activator.CreateInstance(t);
+							//Give this plugin a way to interact with the host application in a limited way.
+							//We will add the plugin to the collection after we initialize it.
+							((PluginAPIKit.IPlugin)o).Initialize(HostFactory.CreateInstance(mRegistryKey));
+							// A plugin whose Initialize throws is never added to the list.
+							Plugins.Add(o);
+						}
+						catch
+						{
+							// Only this plugin is skipped; the others in the assembly are still listed.
+						}
 					}
 				}
 			}
 			finally
 			{
-				AppDomain.CurrentDomain.AssemblyResolve -= h;
+				if (Plugins.Count == pluginCount)
+					AppDomain.CurrentDomain.AssemblyResolve -= h;
 			}
 		}
 

@@ -32,13 +32,14 @@ namespace TELTATRO.PluginEngineKit
 
         /// <summary>
         /// A combo box built from data has its category bound through ItemsSource, and in WPF
-        /// adding directly to Items while ItemsSource is set throws.
+        /// adding directly to Items while ItemsSource is set throws, so the item goes into the
+        /// bound list instead.
         /// </summary>
         public void AddComboboxItem(string content)
         {
             if (mParentControl != null)
             {                
-                mGalleryCategory.Items.Add(content);
+                (mGalleryCategory.ItemsSource as System.Collections.IList ?? mGalleryCategory.Items).Add(content);
             }
         }
 

@@ -410,8 +410,8 @@ namespace TELTATRO.PluginEngineKit
          
             _toolBar.Items.Add(comboBox);
 
-            // The returned wrapper shares the bound category, so AddComboboxItem must not be used
-            // on it.
+            // The returned wrapper shares the bound category, so AddComboboxItem adds to the bound
+            // list.
             return new PluginRibbonComboBox(comboBox, null, null, ribbonGallery, category);
         }
 

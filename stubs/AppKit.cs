@@ -115,6 +115,15 @@ namespace TELTATRO.AppKit
             Activate(editor);
         }
 
+        /// <summary>Host action: opens a new, unsaved topic, which has no url yet, and activates it.</summary>
+        public Editor New()
+        {
+            var editor = new XmlEditor(this, null);
+            mContainedEditors.Add(editor);
+            Activate(editor);
+            return editor;
+        }
+
         /// <summary>Host action: makes the editor the active pane.</summary>
         public void Activate(Editor editor)
         {
@@ -144,7 +153,7 @@ namespace TELTATRO.AppKit
         public Editor FindContainedEditorByDisplayUrl(IUrl url)
         {
             string path = url.ToFileSystemPath();
-            return mContainedEditors.OfType<XmlEditor>().FirstOrDefault(e => e.CurrentUrl.ToFileSystemPath() == path);
+            return mContainedEditors.OfType<XmlEditor>().FirstOrDefault(e => e.CurrentUrl?.ToFileSystemPath() == path);
         }
 
         public object GetCurrentProject()

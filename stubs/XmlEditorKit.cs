@@ -40,7 +40,7 @@ namespace TELTATRO.XmlEditorKit
         public XmlEditor(Editor rootEditor, IUrl url) : base(rootEditor)
         {
             CurrentUrl = url;
-            Text = Path.GetFileName(url.ToFileSystemPath());
+            Text = url == null ? "New" : Path.GetFileName(url.ToFileSystemPath());
             // The panel order read at open says which view is in front.
             IsSplitViewEditorActive = Registry.Shared.GetString("XmlEditor/UI/SE/Panel1", "Panel1") == "Panel2";
             CurrentView = new BoxView(this, ReadDocument());
@@ -51,7 +51,8 @@ namespace TELTATRO.XmlEditorKit
         XmlDocument ReadDocument()
         {
             var document = new XmlDocument();
-            document.Load(CurrentUrl.ToFileSystemPath());
+            if (CurrentUrl != null)
+                document.Load(CurrentUrl.ToFileSystemPath());
             return document;
         }
 

@@ -39,6 +39,22 @@ namespace TELTATRO.PluginEngineKit.Tests
         }
 
         [Fact]
+        public void SwitchesFromAnUnsavedDocumentToASavedOne()
+        {
+            IHost host = PluginFolder.Host();
+            Editor root = Application.Shared.PrimaryEditor;
+            Editor unsaved = root.New();
+            string path = Topics.Write(Topic);
+            root.Open(new Url(path));
+            root.Activate(unsaved);
+            IEditorContext context = host.GetEditorContext();
+
+            root.Activate(root.FindContainedEditorByDisplayUrl(new Url(path)));
+
+            Assert.Equal(path, context.GetActiveDocument().GetSourceUrl());
+        }
+
+        [Fact]
         public void TheActiveDocumentClosingLeavesTheListAndSwitches()
         {
             IEditorContext context = PluginFolder.Host().GetEditorContext();

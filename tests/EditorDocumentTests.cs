@@ -58,6 +58,7 @@ namespace TELTATRO.PluginEngineKit.Tests
             Assert.True(((XmlSplitEditorController)mEditor.SplitEditorController).ShouldReloadCodeEditor);
             Assert.Contains("<TorbeTra:change type=\"insert\" node=\"p\" />", mDocument.GetDocumentXml());
             Assert.Single(mDocument.GetXmlDocument().GetElementsByTagName("change", ChangeTracker.Namespace));
+            Assert.Equal("Title" + nl, Topics.Open(Topics.Write("<?xml version=\"1.0\"?><html><body><h1>Title</h1></body></html>")).GetDocumentText());
         }
 
         [Fact]

@@ -119,6 +119,8 @@ namespace TELTATRO.PluginEngineKit.Tests
             mDocument.Select("world");
             Assert.True(Selection.ReplaceText("Earth"));
             Assert.Equal("Hello <b>bold</b> Earth", Paragraph);
+            Assert.False(Selection.ReplaceText(null));
+            Assert.False(mView.TrackChanges);
 
             mDocument.Select("Hello");
             Selection.SetSelectionLength(3);

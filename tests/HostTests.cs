@@ -48,7 +48,7 @@ namespace TELTATRO.PluginEngineKit.Tests
 
             Assert.Equal(0, switched);
             Assert.NotSame(editorContext, host.GetEditorContext());
-            Assert.Same(compilerContext, host.GetCompilerContext());
+            Assert.NotSame(compilerContext, host.GetCompilerContext());
         }
 
         [Fact]

@@ -44,6 +44,11 @@ namespace TELTATRO.PluginEngineKit.Tests
                 DataGridViewRow row = grid.Rows[0];
                 Assert.Equal(new object[] { plugin.GetName(), plugin.GetName() + " plugin", "1.0", "Enable" }, row.Cells.Cast<DataGridViewCell>().Select(c => c.Value));
                 Assert.False(Find<Label>(dialog).Visible);
+                // .NET's grid raises a header click with row index -1 (Mono's does not), so the
+                // handler gets it straight.
+                typeof(PluginDialogPage).GetMethod("mPluginGridView_CellContentClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(dialog, new object[] { grid, new DataGridViewCellEventArgs(grid.Columns["PEnable"].Index, -1) });
+                Assert.False(plugin.IsActivated);
 
                 ClickButtonCell(grid);
 
