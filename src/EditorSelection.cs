@@ -100,17 +100,22 @@ namespace TELTATRO.PluginEngineKit
                 // for the length of the command, then put back to the saved value.
                 mParentBoxView.TrackChanges = mTrackChange;
 
-                this.mXmlEditor.TryInvokeInMainThread(
-                    this.mParentBoxView,
-                    this,
-                    new FormatTextStyleCommand() 
-                    { 
-                    DefaultArgument = styleClass, 
-                    WrapXml = true
-                    }
-                    );
-
-                mParentBoxView.TrackChanges = trackChangesOldVal;
+                try
+                {
+                    this.mXmlEditor.TryInvokeInMainThread(
+                        this.mParentBoxView,
+                        this,
+                        new FormatTextStyleCommand() 
+                        { 
+                        DefaultArgument = styleClass, 
+                        WrapXml = true
+                        }
+                        );
+                }
+                finally
+                {
+                    mParentBoxView.TrackChanges = trackChangesOldVal;
+                }
 
                 //Make sure to restore the entire selection when the SpanBox is created only.
                 if (currentBoxSelection != null && mParentBoxView.BoxSelection != null 
@@ -145,16 +150,22 @@ namespace TELTATRO.PluginEngineKit
 
                 bool trackChangesOldVal = mParentBoxView.TrackChanges;
                 mParentBoxView.TrackChanges = mTrackChange;
-                this.mXmlEditor.TryInvokeInMainThread(
-                    this.mParentBoxView,
-                    this,
-                    new FormatTextUnformatCommand()
-                    {
-                        StyleClass = styleClass
-                    }
-                    );
-                    result = true;
-                mParentBoxView.TrackChanges = trackChangesOldVal;
+                try
+                {
+                    this.mXmlEditor.TryInvokeInMainThread(
+                        this.mParentBoxView,
+                        this,
+                        new FormatTextUnformatCommand()
+                        {
+                            StyleClass = styleClass
+                        }
+                        );
+                        result = true;
+                }
+                finally
+                {
+                    mParentBoxView.TrackChanges = trackChangesOldVal;
+                }
                 UpdateTrackChange();
             }
             return result;
@@ -192,23 +203,28 @@ namespace TELTATRO.PluginEngineKit
             if (mXmlEditor != null)
             {
                 // Any failure of the command is swallowed and the method returns false. In that
-                // case TrackChanges keeps the temporary value, because the restore step sits after
-                // the call.
+                // case TrackChanges is still put back to the saved value.
                 try
                 {
                     bool trackChangesOldVal = mParentBoxView.TrackChanges;
                     mParentBoxView.TrackChanges = mTrackChange;
 
-                    this.mXmlEditor.TryInvokeInMainThread(
-                        this.mParentBoxView,
-                        this, 
-                        new FormatTextFontFamilyCommand()
-                        {
-                            DefaultArgument = font
-                        }
-                    );
-                    result = true; 
-                    mParentBoxView.TrackChanges = trackChangesOldVal;
+                    try
+                    {
+                        this.mXmlEditor.TryInvokeInMainThread(
+                            this.mParentBoxView,
+                            this, 
+                            new FormatTextFontFamilyCommand()
+                            {
+                                DefaultArgument = font
+                            }
+                        );
+                        result = true; 
+                    }
+                    finally
+                    {
+                        mParentBoxView.TrackChanges = trackChangesOldVal;
+                    }
                 	UpdateTrackChange();
                 }
                 catch
@@ -240,17 +256,23 @@ namespace TELTATRO.PluginEngineKit
                     // The size is sent as a CSS-style point length, so 10.5 becomes "10.5pt".
                     string pointSize = size.ToString(System.Globalization.CultureInfo.InvariantCulture) + "pt";
 
-                    this.mXmlEditor.TryInvokeInMainThread(
-                        this.mParentBoxView,
-                        this, 
-                        new FormatTextFontSizeCommand()
-                        {
-                            DefaultArgument = pointSize
-                        }
-                    );
-                        result = true;
+                    try
+                    {
+                        this.mXmlEditor.TryInvokeInMainThread(
+                            this.mParentBoxView,
+                            this, 
+                            new FormatTextFontSizeCommand()
+                            {
+                                DefaultArgument = pointSize
+                            }
+                        );
+                            result = true;
+                    }
+                    finally
+                    {
+                        mParentBoxView.TrackChanges = trackChangesOldVal;
+                    }
 
-                    mParentBoxView.TrackChanges = trackChangesOldVal;
                 	UpdateTrackChange();
                 }
                 catch
@@ -281,14 +303,20 @@ namespace TELTATRO.PluginEngineKit
                 bool trackChangesOldVal = mParentBoxView.TrackChanges;
                 mParentBoxView.TrackChanges = mTrackChange;
 
-                this.mXmlEditor.TryInvokeInMainThread(
-                    this.mParentBoxView,
-                    this, 
-                    new FormatTextBoldCommand()
-                );
-                result = true;
+                try
+                {
+                    this.mXmlEditor.TryInvokeInMainThread(
+                        this.mParentBoxView,
+                        this, 
+                        new FormatTextBoldCommand()
+                    );
+                    result = true;
+                }
+                finally
+                {
+                    mParentBoxView.TrackChanges = trackChangesOldVal;
+                }
 
-                mParentBoxView.TrackChanges = trackChangesOldVal;
        			UpdateTrackChange();
             }
             return result;
@@ -302,13 +330,19 @@ namespace TELTATRO.PluginEngineKit
                 bool trackChangesOldVal = mParentBoxView.TrackChanges;
                 mParentBoxView.TrackChanges = mTrackChange;
 
-                this.mXmlEditor.TryInvokeInMainThread(
-                    this.mParentBoxView,
-                    this, 
-                    new FormatTextItalicCommand()
-                );
-                result = true;
-                mParentBoxView.TrackChanges = trackChangesOldVal;
+                try
+                {
+                    this.mXmlEditor.TryInvokeInMainThread(
+                        this.mParentBoxView,
+                        this, 
+                        new FormatTextItalicCommand()
+                    );
+                    result = true;
+                }
+                finally
+                {
+                    mParentBoxView.TrackChanges = trackChangesOldVal;
+                }
             	UpdateTrackChange();
             }
             return result;
@@ -323,13 +357,19 @@ namespace TELTATRO.PluginEngineKit
                 bool trackChangesOldVal = mParentBoxView.TrackChanges;
                 mParentBoxView.TrackChanges = mTrackChange;
 
-                this.mXmlEditor.TryInvokeInMainThread(
-                    this.mParentBoxView,
-                    this, 
-                    new FormatTextUnderlineCommand()
-                );
-                result = true;
-                mParentBoxView.TrackChanges = trackChangesOldVal;
+                try
+                {
+                    this.mXmlEditor.TryInvokeInMainThread(
+                        this.mParentBoxView,
+                        this, 
+                        new FormatTextUnderlineCommand()
+                    );
+                    result = true;
+                }
+                finally
+                {
+                    mParentBoxView.TrackChanges = trackChangesOldVal;
+                }
 
             	UpdateTrackChange();
             }
@@ -346,17 +386,23 @@ namespace TELTATRO.PluginEngineKit
                     bool trackChangesOldVal = mParentBoxView.TrackChanges;
                     mParentBoxView.TrackChanges = mTrackChange;
 
-                    this.mXmlEditor.TryInvokeInMainThread(
-                        this.mParentBoxView,
-                        this, 
-                        new FormatForeColorCommand()
-                        {
-                            DefaultArgument = color
-                        }
-                    );
+                    try
+                    {
+                        this.mXmlEditor.TryInvokeInMainThread(
+                            this.mParentBoxView,
+                            this, 
+                            new FormatForeColorCommand()
+                            {
+                                DefaultArgument = color
+                            }
+                        );
                     
-                    result = true;
-                    mParentBoxView.TrackChanges = trackChangesOldVal;
+                        result = true;
+                    }
+                    finally
+                    {
+                        mParentBoxView.TrackChanges = trackChangesOldVal;
+                    }
                 	UpdateTrackChange();
                 }
                 catch
@@ -383,16 +429,22 @@ namespace TELTATRO.PluginEngineKit
                     bool trackChangesOldVal = mParentBoxView.TrackChanges;
                     mParentBoxView.TrackChanges = mTrackChange;
 
-                    this.mXmlEditor.TryInvokeInMainThread(
-                        this.mParentBoxView,
-                        this, 
-                        new FormatBackColorCommand()
-                        {
-                            DefaultArgument = color
-                        }
-                    );
-                    result = true;
-                    mParentBoxView.TrackChanges = trackChangesOldVal;
+                    try
+                    {
+                        this.mXmlEditor.TryInvokeInMainThread(
+                            this.mParentBoxView,
+                            this, 
+                            new FormatBackColorCommand()
+                            {
+                                DefaultArgument = color
+                            }
+                        );
+                        result = true;
+                    }
+                    finally
+                    {
+                        mParentBoxView.TrackChanges = trackChangesOldVal;
+                    }
 
                 	UpdateTrackChange();
                 }

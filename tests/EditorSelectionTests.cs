@@ -94,6 +94,8 @@ namespace TELTATRO.PluginEngineKit.Tests
             Assert.Equal(0, mChanged);
             Assert.Empty(mView.ChangeTracker.Changes);
             Assert.False(((XmlSplitEditorController)((XmlEditor)mView.Editor).SplitEditorController).ShouldReloadCodeEditor);
+            Assert.ThrowsAny<Exception>(() => Selection.FormatStyle(null));
+            Assert.True(mView.TrackChanges);
         }
 
         [Theory]
