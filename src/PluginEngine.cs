@@ -30,13 +30,13 @@ namespace TELTATRO.PluginEngineKit
 		void DetectPlugins()
 		{
 			Plugins.Clear();
-			string mPluginDir = new CoreKit.Url("plugins:", CoreKit.UrlParseOptions.Default,
+			string pluginDir = new CoreKit.Url("plugins:", CoreKit.UrlParseOptions.Default,
 				System.UriKind.RelativeOrAbsolute).ToFileSystemPath();
-			if (Directory.Exists(mPluginDir))
+			if (Directory.Exists(pluginDir))
 			{
-				foreach (string s in Directory.GetDirectories(mPluginDir))
+				foreach (string pluginFolder in Directory.GetDirectories(pluginDir))
 				{
-					foreach (string dll in Directory.GetFiles(s, "*.dll"))
+					foreach (string dll in Directory.GetFiles(pluginFolder, "*.dll"))
 					{
 						try
 						{
@@ -62,11 +62,11 @@ namespace TELTATRO.PluginEngineKit
 		/// <param name="assembly">The assembly object to search through for plugins.</param>
 		void InstantiateAssembly(Assembly assembly)
 		{
-			string mRegistryKey = AppKit.Application.Shared.RegistryRoot;
+			string registryRoot = AppKit.Application.Shared.RegistryRoot;
 			//This is to assist with assemblies that might be side by side. If broken,
 			//it won't start the one in question and will use whatever is installed in the GAC,
 			//or if not found, an exception is thrown.
-			ResolveEventHandler h = (obj, r) =>
+			ResolveEventHandler resolveHandler = (obj, r) =>
 			{
 				string rootPath = new FileInfo(assembly.Location).DirectoryName;
 				string[] sAssemblyInfo = r.Name.Split(new char[] {',', ' '});
@@ -78,7 +78,7 @@ namespace TELTATRO.PluginEngineKit
 			// The handler stays attached while plugins from this assembly are listed, so their
 			// dependencies still resolve when they are executed or stopped later.
 			int pluginCount = Plugins.Count;
-			AppDomain.CurrentDomain.AssemblyResolve += h;
+			AppDomain.CurrentDomain.AssemblyResolve += resolveHandler;
 			try
 			{
 				foreach (Type t in assembly.GetTypes())
@@ -91,7 +91,7 @@ namespace TELTATRO.PluginEngineKit
 							object o = Activator.CreateInstance(t);
 							//Give this plugin a way to interact with the host application in a limited way.
 							//We will add the plugin to the collection after we initialize it.
-							((PluginAPIKit.IPlugin)o).Initialize(HostFactory.CreateInstance(mRegistryKey));
+							((PluginAPIKit.IPlugin)o).Initialize(HostFactory.CreateInstance(registryRoot));
 							// A plugin whose Initialize throws is never added to the list.
 							Plugins.Add(o);
 						}
@@ -105,7 +105,7 @@ namespace TELTATRO.PluginEngineKit
 			finally
 			{
 				if (Plugins.Count == pluginCount)
-					AppDomain.CurrentDomain.AssemblyResolve -= h;
+					AppDomain.CurrentDomain.AssemblyResolve -= resolveHandler;
 			}
 		}
 
