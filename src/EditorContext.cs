@@ -190,8 +190,7 @@ namespace TELTATRO.PluginEngineKit
             Url schemaXml = new Url("resources:TorbeTraSchema.xsd", UrlParseOptions.Default, UriKind.RelativeOrAbsolute);
             using (StreamReader reader = new StreamReader(schemaXml.ToFileSystemPath()))
             {
-                XmlSchema torbeTraSchema = XmlSchema.Read(reader, schemaValidation);
-                return torbeTraSchema;
+                return XmlSchema.Read(reader, schemaValidation);
             }
         }
 

@@ -916,8 +916,7 @@ namespace TELTATRO.PluginEngineKit
         {
             if (mOperation != null && mOperation.OperationManager.EndCount == 0 && !mBoxView.CurrentLayout.WithinSave)
             {
-                XmlNodeChange change = new TELTATRO.XmlTextKit.XmlNodeChange(e);
-                mOperation.AddChange(change);
+                mOperation.AddChange(new XmlNodeChange(e));
             }
         }
         

@@ -288,8 +288,7 @@ namespace TELTATRO.PluginEngineKit
             {
                 // The generic selection size is wrapped in a Value measured in points, so only its
                 // number is returned. NaN means there is no editor.
-                Value fontSize = new Value(mParentBoxView.GenericSelection.FontStyleSize, Unit.Point);
-                return fontSize.NumberValue;
+                return new Value(mParentBoxView.GenericSelection.FontStyleSize, Unit.Point).NumberValue;
             }
 
             return float.NaN;

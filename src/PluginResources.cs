@@ -36,7 +36,7 @@ namespace TELTATRO.PluginEngineKit
         {
             comboBox.SetResourceReference(
                 FrameworkElement.StyleProperty,
-                (object)"PluginControlDataRibbonComboBoxStyle");
+                "PluginControlDataRibbonComboBoxStyle");
         }
 
         #endregion Public

@@ -54,8 +54,7 @@ namespace TELTATRO.PluginEngineKit
         /// </summary>
         public void AddSeparator()
         {
-            System.Windows.Controls.Ribbon.RibbonSeparator seperator = new System.Windows.Controls.Ribbon.RibbonSeparator();
-            mMenuButton.Items.Add(seperator);
+            mMenuButton.Items.Add(new System.Windows.Controls.Ribbon.RibbonSeparator());
         }
 
         /// <summary>

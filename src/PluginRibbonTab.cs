@@ -33,8 +33,7 @@ namespace TELTATRO.PluginEngineKit
         /// </summary>
         public TELTATRO.PluginAPIKit.IRibbonGroup AddNewRibbonGroup(string header)
         {
-            PluginRibbonGroup group = new PluginRibbonGroup(header, mTab);
-            return group;
+            return new PluginRibbonGroup(header, mTab);
         }
 
         #endregion

@@ -557,8 +557,7 @@ namespace TELTATRO.PluginEngineKit
         /// </summary>
         public void AddSeparator()
         {
-            Separator separator = new Separator();
-            _toolBar.Items.Add(separator);
+            _toolBar.Items.Add(new Separator());
         }
 
         #endregion

@@ -108,8 +108,7 @@ namespace TELTATRO.PluginEngineKit
 
         public void AddSeparator()
         {
-            RibbonSeparator ribbonSeparator = new RibbonSeparator();
-            _mainMenu.Items.Add(ribbonSeparator);
+            _mainMenu.Items.Add(new RibbonSeparator());
         }
 
         #endregion
