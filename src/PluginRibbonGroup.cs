@@ -70,14 +70,14 @@ namespace TELTATRO.PluginEngineKit
 
         public Button AddRibbonButton(string label, ICommand command)
         {
-            // The shorter overloads pass the default RibbonIconSize and null for everything else,
+            // The shorter overloads pass RibbonIconSize.None and null for everything else,
             // so the button has no image, tooltip or key tip.
-            return AddRibbonButton(label, command, null, null, new TELTATRO.PluginAPIKit.RibbonIconSize(), null, null, null);
+            return AddRibbonButton(label, command, null, null, TELTATRO.PluginAPIKit.RibbonIconSize.None, null, null, null);
         }
 
         public Button AddRibbonButton(string label, ICommand command, object commandParameter)
         {
-            return AddRibbonButton(label, command, commandParameter, null, new TELTATRO.PluginAPIKit.RibbonIconSize(), null, null, null);
+            return AddRibbonButton(label, command, commandParameter, null, TELTATRO.PluginAPIKit.RibbonIconSize.None, null, null, null);
         }
 
         public Button AddRibbonButton(string label, ICommand command, object commandParameter, string imagePath, TELTATRO.PluginAPIKit.RibbonIconSize size)
@@ -131,7 +131,7 @@ namespace TELTATRO.PluginEngineKit
 
         public TELTATRO.PluginAPIKit.IRibbonMenu AddRibbonMenuButton(string label)
         {
-            return AddRibbonMenuButton(label, null, new TELTATRO.PluginAPIKit.RibbonIconSize(), null, null, null);
+            return AddRibbonMenuButton(label, null, TELTATRO.PluginAPIKit.RibbonIconSize.None, null, null, null);
         }
         public TELTATRO.PluginAPIKit.IRibbonMenu AddRibbonMenuButton(string label, string imagePath, TELTATRO.PluginAPIKit.RibbonIconSize size)
         {
@@ -191,12 +191,12 @@ namespace TELTATRO.PluginEngineKit
 
         public TELTATRO.PluginAPIKit.IRibbonMenu AddRibbonSplitMenuButton(string label, ICommand command)
         {
-            return AddRibbonSplitMenuButton(label, command, null, null, new TELTATRO.PluginAPIKit.RibbonIconSize(), null, null, null);
+            return AddRibbonSplitMenuButton(label, command, null, null, TELTATRO.PluginAPIKit.RibbonIconSize.None, null, null, null);
         }
 
         public TELTATRO.PluginAPIKit.IRibbonMenu AddRibbonSplitMenuButton(string label, ICommand command, object commandParameter)
         {
-            return AddRibbonSplitMenuButton(label, command, commandParameter, null, new TELTATRO.PluginAPIKit.RibbonIconSize(), null, null, null);
+            return AddRibbonSplitMenuButton(label, command, commandParameter, null, TELTATRO.PluginAPIKit.RibbonIconSize.None, null, null, null);
         }
 
         public TELTATRO.PluginAPIKit.IRibbonMenu AddRibbonSplitMenuButton(string label, ICommand command, object commandParameter, string imagePath, TELTATRO.PluginAPIKit.RibbonIconSize size)
@@ -269,12 +269,12 @@ namespace TELTATRO.PluginEngineKit
 
         public TELTATRO.PluginAPIKit.IRibbonComboBox AddRibbonCombobox(string label, ICommand command)
         {
-            return AddRibbonCombobox(label, command, null, null, new TELTATRO.PluginAPIKit.RibbonIconSize(), null, null, null);
+            return AddRibbonCombobox(label, command, null, null, TELTATRO.PluginAPIKit.RibbonIconSize.None, null, null, null);
         }
 
         public TELTATRO.PluginAPIKit.IRibbonComboBox AddRibbonCombobox(string label, ICommand command, object commandParameter)
         {
-            return AddRibbonCombobox(label, command, commandParameter, null, new TELTATRO.PluginAPIKit.RibbonIconSize(), null, null, null);
+            return AddRibbonCombobox(label, command, commandParameter, null, TELTATRO.PluginAPIKit.RibbonIconSize.None, null, null, null);
         }
 
         public TELTATRO.PluginAPIKit.IRibbonComboBox AddRibbonCombobox(string label, ICommand command, object commandParameter, string imagePath, TELTATRO.PluginAPIKit.RibbonIconSize size)
@@ -395,12 +395,12 @@ namespace TELTATRO.PluginEngineKit
 
         public ToggleButton AddRibbonToggleButton(string label, ICommand command)
         {
-            return AddRibbonToggleButton(label, command, null, null, new TELTATRO.PluginAPIKit.RibbonIconSize(), null, null, null);
+            return AddRibbonToggleButton(label, command, null, null, TELTATRO.PluginAPIKit.RibbonIconSize.None, null, null, null);
         }
 
         public ToggleButton AddRibbonToggleButton(string label, ICommand command, object commandParameter)
         {
-            return AddRibbonToggleButton(label, command, commandParameter, null, new TELTATRO.PluginAPIKit.RibbonIconSize(), null, null, null);
+            return AddRibbonToggleButton(label, command, commandParameter, null, TELTATRO.PluginAPIKit.RibbonIconSize.None, null, null, null);
     }
 
         public ToggleButton AddRibbonToggleButton(string label, ICommand command, object commandParameter, string imagePath, TELTATRO.PluginAPIKit.RibbonIconSize size)
