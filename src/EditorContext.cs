@@ -209,7 +209,7 @@ namespace TELTATRO.PluginEngineKit
         }
 
         /// <summary>
-        /// Open a document in a seperate view.
+        /// Open a document in a separate view.
         /// </summary>
         /// <param name="filePath"></param>
         /// <param name="view"></param>

@@ -9,7 +9,7 @@ using System.Drawing;
 namespace TELTATRO.PluginEngineKit
 {
     /// <summary>
-    /// 插件自定义工具栏
+    /// A plugin's custom toolbar.
     /// </summary>
     public class PluginCustomToolstrip : ICustomToolstrip
     {

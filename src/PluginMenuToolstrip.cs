@@ -9,7 +9,7 @@ using TELTATRO.PluginAPIKit;
 namespace TELTATRO.PluginEngineKit
 {
     /// <summary>
-    /// 自定义菜单栏
+    /// A plugin's custom menu bar.
     /// </summary>
     public class PluginMenuToolstrip : IMenuToolstrip, IDisposable
     {
