@@ -290,7 +290,7 @@ namespace TELTATRO.PluginEngineKit
         {
             EditorDocument doc = (EditorDocument)sender;
             // First throws if the closed document is no longer in the map.
-            KeyValuePair<XmlEditor, IDocument> kvp = mDocumentDictionary.First(kvp1 => kvp1.Value == doc);
+            KeyValuePair<XmlEditor, IDocument> kvp = mDocumentDictionary.First(entry => entry.Value == doc);
             mDocumentDictionary.Remove(kvp.Key);
 
             if (kvp.Key == mCurrentXmlEditor)

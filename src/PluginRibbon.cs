@@ -45,9 +45,9 @@ namespace TELTATRO.PluginEngineKit
 		/// <returns>A tab object that could be used to add ribbon groups</returns>
 		public IRibbonTab AddNewRibbonTab(string header, string keyTip)
 		{
-			PluginRibbonTab prt = new PluginRibbonTab(header, mRibbon, keyTip);
-			mPluginTabList.Add(prt);
-			return prt;
+			PluginRibbonTab tab = new PluginRibbonTab(header, mRibbon, keyTip);
+			mPluginTabList.Add(tab);
+			return tab;
 		}
 		
 		/// <summary>
